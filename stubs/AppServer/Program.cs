@@ -28,11 +28,12 @@ namespace AppServer
         {
             usuario = args[1];
             clave = args[2];
+            var direccion = "net.tcp://127.0.0.1:" + args[0] + "/KAcMaproWCF";
             var host = new ServiceHost(typeof(Servidor));
-            host.AddServiceEndpoint(typeof(IKAcMaproWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + args[0] + "/KAcMaproWCF");
+            host.AddServiceEndpoint(typeof(IKAcMaproWCF), new NetTcpBinding(SecurityMode.None), direccion);
             host.Description.Behaviors.Add(new Fallas());
             host.Open();
-            Console.WriteLine("Escuchando en net.tcp://127.0.0.1:" + args[0] + "/KAcMaproWCF");
+            Console.WriteLine("Escuchando en " + direccion);
             Console.In.ReadToEnd();
             host.Close();
         }
