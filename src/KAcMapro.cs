@@ -112,9 +112,8 @@ namespace KAcMaproBD
             try
             {
                 object retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myparams, ref OwnerData);
-                // Params is reset to an empty string after the call, so any values the service
-                // writes back into myparams never reach the caller.
-                Params = "";
+                // The values the service writes back into myparams reach the caller.
+                Params = myparams;
                 return retorno;
             }
             catch (FaultException ex)
@@ -126,7 +125,7 @@ namespace KAcMaproBD
             {
                 InicializaServer();
                 object retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref myparams, ref OwnerData);
-                Params = "";
+                Params = myparams;
                 return retorno;
             }
             catch (TimeoutException ex)
@@ -310,13 +309,24 @@ namespace KAcMaproBD
         }
 
         /// <summary>
-        /// Must be called before any other member. It replaces the channel without closing the
-        /// previous one.
+        /// Must be called before any other member. It closes the previous channel before replacing
+        /// it, or aborts it when it is faulted or its connection is already lost.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;                
+            if (com != null)
+            {
+                try
+                {
+                    ((IClientChannel)com).Close();
+                }
+                catch (Exception ex)
+                {
+                    ((IClientChannel)com).Abort();
+                }
+            }
             com = new ServiceWrapper<IKAcMaproWCF>(valueA, valueB).Channel;
         }
 

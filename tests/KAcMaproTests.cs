@@ -110,7 +110,7 @@ namespace KAcMaproBD.Tests
             Assert.Equal(new byte[] { 1, 2 }, kacmapro.AS_GetRecords("Empleados", -1, out cuenta, 0, "select *", ref parametros, ref owner));
             Assert.Equal(2, cuenta);
             Assert.Equal("select *", owner);
-            Assert.Equal("", parametros);
+            Assert.Equal(new object[] { "p1", "p2" }, parametros);
 
             object valores = "id=7";
             kacmapro.AS_Execute("Empleados", "update", ref valores, ref owner);
