@@ -157,8 +157,11 @@ namespace KAcMaproBD.Tests
         public void Fallas_y_errores_se_vuelven_COMException()
         {
             Assert.StartsWith("System.NullReferenceException", Assert.Throws<COMException>(() => kacmapro.GenerarRMT(new object[0])).Message);
-            kacmapro.Set_Appserver("127.0.0.1", servidor.Puerto);
-            Assert.Equal("Sesión sin ingreso: llame a ProgramLogin primero", Assert.Throws<COMException>(() => kacmapro.GenerarRMT(new object[0])).Message);
+            // Its own object: Mono's listener now and then loses a connection that follows the close
+            // of another one, as Conectado's Set_Appserver would do here.
+            var sinIngreso = new KAcMapro();
+            sinIngreso.Set_Appserver("127.0.0.1", servidor.Puerto);
+            Assert.Equal("Sesión sin ingreso: llame a ProgramLogin primero", Assert.Throws<COMException>(() => sinIngreso.GenerarRMT(new object[0])).Message);
             Conectado();
             object parametros = "p";
             Assert.Equal("Proveedor desconocido: Nadie", Assert.Throws<COMException>(() => kacmapro.AS_GetRecords("Nadie", -1, out cuenta, 0, "", ref parametros, ref owner)).Message);
