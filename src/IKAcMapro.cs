@@ -15,7 +15,7 @@ namespace KAcMaproBD
         /// <summary>
         /// Must be called first to create the channel, and ProgramLogin before any data calls.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         
         int ProgramLogin( Object p_data_in, out Object p_data_out, out String p_txtError);
         

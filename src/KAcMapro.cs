@@ -44,8 +44,8 @@ namespace KAcMaproBD
         /// Endpoint settings saved by Set_Appserver and reused by InicializaServer to rebuild the
         /// channel.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// A null result is returned as DBNull.Value, presumably so the COM side receives a null
@@ -301,7 +301,7 @@ namespace KAcMaproBD
         {
             // The channel must be rebuilt before logging in, because the contract is
             // SessionMode.Required and a new channel starts a new session that has no login yet.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 throw new COMException(g_Txterror);
@@ -312,10 +312,10 @@ namespace KAcMaproBD
         /// Must be called before any other member. It closes the previous channel before replacing
         /// it, or aborts it when it is faulted or its connection is already lost.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;                
+            g_host = host;
+            g_port = port;                
             if (com != null)
             {
                 try
@@ -327,7 +327,7 @@ namespace KAcMaproBD
                     ((IClientChannel)com).Abort();
                 }
             }
-            com = new ServiceWrapper<IKAcMaproWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKAcMaproWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
