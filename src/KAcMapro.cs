@@ -514,8 +514,7 @@ namespace KAcMaproBD
             try
             {
                 par_in = (Object[])pDataIN;
-                int retorno = com.GenerarRMT(par_in);
-                return retorno;
+                return com.GenerarRMT(par_in);
             }
             catch (FaultException ex)
             {
@@ -525,8 +524,7 @@ namespace KAcMaproBD
             {
                 InicializaServer();
                 par_in = (Object[])pDataIN;
-                int retorno = com.GenerarRMT(par_in);
-                return retorno;
+                return com.GenerarRMT(par_in);
             }
             catch (TimeoutException ex)
             {
