@@ -605,7 +605,7 @@ namespace KAcMaproBD
         
 
         /// <summary>
-        /// An empty handler that nothing shown ever attaches to.
+        /// An empty handler that nothing attaches to.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e)
         {
